@@ -1,0 +1,60 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Diagnostics;
+
+namespace ValvoNia.Common
+{
+    /// <summary>
+    /// Interaction logic for ValvoNiaControlContent.xaml
+    /// </summary>
+    public partial class ValvoNiaControlContent : UserControl
+    {
+        public ValvoNiaControlContent()
+        {
+            InitializeComponent();
+            whatsMore.Click += (object sender, RoutedEventArgs e) => { Process.Start("http://www.toolsite.example/app/tool_adverts.php"); };
+            // Ads are added only if the server configuration is loaded before this control is
+            // built. Ads that arrive later must go through AddAd.
+            if (SsServer.ServerConfiguration != null)
+            {
+                foreach (Ad ad in SsServer.ServerConfiguration.Ads)
+                {
+                    AddAd(ad);
+                }
+            }
+        }
+        public void AddAd(Ad ad)
+        {
+            StackPanel sp = new StackPanel();
+            Hyperlink hl = new Hyperlink();
+            TextBlock tbl = new TextBlock();
+            TextBlock tbd = new TextBlock();
+            hl.Inlines.Add(ad.Header);
+            // An AffiliateUrl that is relative or malformed throws here and stops the loop over
+            // the remaining ads.
+            hl.NavigateUri = new System.Uri(ad.AffiliateUrl);
+            hl.Click += new RoutedEventHandler((object sender, RoutedEventArgs e) =>
+            {
+                Uri uri = (sender as Hyperlink).NavigateUri;
+                // Only http and https links are opened. Clicks on any other scheme are ignored.
+                if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
+                {
+                    Process.Start(uri.AbsoluteUri);
+                }
+            });
+            tbl.Inlines.Add(hl);
+            tbl.Margin = new Thickness(0, 0, 5, 0);
+            tbd.Inlines.Add("- " + ad.Description);
+
+            sp.Orientation = Orientation.Horizontal;
+            sp.Margin = new Thickness(5);
+            sp.Children.Add(tbl);
+            sp.Children.Add(tbd);
+            adPanel.Children.Add(sp);
+            // The advert group stays collapsed until the first ad is added.
+            toolAdverts.Visibility = Visibility.Visible;
+        }
+    }
+}
