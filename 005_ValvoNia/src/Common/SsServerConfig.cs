@@ -56,7 +56,7 @@ namespace ValvoNia.Common
 
     public class SsServerConfig
     {
-        private List<Ad> _ads;
+        private List<Ad> _ads = new List<Ad>();
 
         public List<Ad> Ads { get { return _ads; } set { _ads = value; } }
     }

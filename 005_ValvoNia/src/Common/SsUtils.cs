@@ -209,7 +209,7 @@ namespace ValvoNia.Common
             return System.Windows.MessageBox.Show(messageBoxText, Resources.AppTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
-        public static string GetValidUrl(string url)
+        public static string GetValidUrl(this string url)
         {
             Uri uri;
 
@@ -220,7 +220,7 @@ namespace ValvoNia.Common
             return uri.ToString();
         }
 
-        public static bool IsUrlValid(string url)
+        public static bool IsUrlValid(this string url)
         {
             try
             {

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 using ValvoNia.Common;
 
 namespace ValvoNia.Common
@@ -8,6 +9,7 @@ namespace ValvoNia.Common
         /// Base panel for each tool. Derived tools fill MainControl and PropertiesControl and
         /// override Start, Stop, Save and Load.
         /// </summary>
+        [ContentProperty("MainControl")]
         public class ValvoNiaControl : AdornedControl
         {
             private ValvoNiaControlContent content = new ValvoNiaControlContent();

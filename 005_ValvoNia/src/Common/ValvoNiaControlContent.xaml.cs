@@ -14,7 +14,7 @@ namespace ValvoNia.Common
         public ValvoNiaControlContent()
         {
             InitializeComponent();
-            whatsMore.Click += (object sender, RoutedEventArgs e) => { Process.Start("http://www.toolsite.example/app/tool_adverts.php"); };
+            whatsMore.Click += (object sender, RoutedEventArgs e) => { Process.Start(new ProcessStartInfo("http://www.toolsite.example/app/tool_adverts.php") { UseShellExecute = true }); };
             // Ads are added only if the server configuration is loaded before this control is
             // built. Ads that arrive later must go through AddAd.
             if (SsServer.ServerConfiguration != null)
@@ -41,7 +41,7 @@ namespace ValvoNia.Common
                 // Only http and https links are opened. Clicks on any other scheme are ignored.
                 if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
                 {
-                    Process.Start(uri.AbsoluteUri);
+                    Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
                 }
             });
             tbl.Inlines.Add(hl);

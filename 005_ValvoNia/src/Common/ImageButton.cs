@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace ValvoNia.Common
+{
+    public class ImageButton : Button
+    {
+    }
+}
