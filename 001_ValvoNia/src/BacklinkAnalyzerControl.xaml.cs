@@ -133,7 +133,7 @@ namespace ValvoNia
 				return;
 			if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
 				return;
-			Process.Start(uri.AbsoluteUri);
+			Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
 		}
 
 		void AutoResizeColumns()

@@ -335,7 +335,7 @@ namespace ValvoNia
             var uri = ((Hyperlink)e.OriginalSource).NavigateUri;
             if (uri != null && uri.IsAbsoluteUri &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
-                Process.Start(uri.ToString());
+                Process.Start(new ProcessStartInfo(uri.ToString()) { UseShellExecute = true });
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows;
 
 namespace ValvoNia
@@ -25,10 +26,10 @@ namespace ValvoNia
 
 		public override DataTemplate SelectTemplate(object item, DependencyObject container)
 		{
-			// The item must expose a UserDefined member convertible to bool. If no competitor is
-			// user-defined, every item gets the user-defined template. Competitors must be set
-			// before templates are selected.
-			if ((bool)((dynamic)item).UserDefined || Competitors.All(c => !c.UserDefined))
+			// The item is a group of the grid's view, whose Name is its competitors' UserDefined
+			// value. If no competitor is user-defined, every group gets the user-defined template.
+			// Competitors must be set before templates are selected.
+			if ((bool)((CollectionViewGroup)item).Name || Competitors.All(c => !c.UserDefined))
 				return UserDefinedTemplate;
 
 			return GoogleResultsTemplate;

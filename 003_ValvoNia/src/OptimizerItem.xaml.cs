@@ -30,6 +30,12 @@ namespace ValvoNia
             InitializeComponent();
         }
 
+        public OptimizerItem(string header, FlowDocument document) : this()
+        {
+            Header = header;
+            Document = document;
+        }
+
         public string Header
         {
             get { return (string)GetValue(HeaderProperty); }

@@ -38,7 +38,7 @@ namespace ValvoNia
 
             m_rankTask = Task.Factory.StartNew(() => RankKeywords());
             m_rankTask.ContinueWith(t => {
-                SsLogger.ErrorException("RankChecker", t.Exception, "Unexpected exception occurred while ranking", true);
+                SsLogger.ErrorException("Unexpected exception occurred while ranking", t.Exception, Source, true);
             }, TaskContinuationOptions.OnlyOnFaulted);
             // Runs whether ranking finished, faulted or was cancelled, and raises Completed on the
             // caller's synchronization context. Start therefore needs a thread with one, such as

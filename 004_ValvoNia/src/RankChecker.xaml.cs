@@ -154,7 +154,7 @@ namespace ValvoNia
         private void Hyperlink_Open_OnClick(object sender, RoutedEventArgs e)
         {
             var uri = ((Hyperlink)e.OriginalSource).NavigateUri;
-            Process.Start(uri.ToString());
+            Process.Start(new ProcessStartInfo(uri.ToString()) { UseShellExecute = true });
         }
 
         private void MenuItem_SearchGoogle_Click(object sender, RoutedEventArgs e)
@@ -162,7 +162,7 @@ namespace ValvoNia
             var keyword = (MenuColumn.LastClickedItem as Ranker).Keyword;
             // A null keyword becomes an empty query. Escaping keeps spaces and '&' inside the q
             // parameter.
-            Process.Start(string.Format("http://google.com/search?q={0}", Uri.EscapeDataString(keyword ?? string.Empty)));
+            Process.Start(new ProcessStartInfo(string.Format("http://google.com/search?q={0}", Uri.EscapeDataString(keyword ?? string.Empty))) { UseShellExecute = true });
         }
 
         private void HyperlinkExportCsv_OnClick(object sender, RoutedEventArgs e)

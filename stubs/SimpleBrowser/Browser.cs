@@ -56,10 +56,16 @@ namespace SimpleBrowser
 
         public Uri Url { get; private set; }
 
-        /// <summary>The page's text, its white space folded to single spaces.</summary>
+        /// <summary>The page's text, outside scripts and styles, its white space folded to single spaces.</summary>
         public string Text
         {
-            get { return Regex.Replace(WebUtility.HtmlDecode(_document.DocumentNode.InnerText), @"\s+", " ").Trim(); }
+            get
+            {
+                var texts = _document.DocumentNode.DescendantsAndSelf()
+                    .Where(n => n.NodeType == HtmlNodeType.Text && n.ParentNode.Name != "script" && n.ParentNode.Name != "style")
+                    .Select(n => WebUtility.HtmlDecode(n.InnerText));
+                return Regex.Replace(string.Join(" ", texts), @"\s+", " ").Trim();
+            }
         }
 
         public HtmlResult FindAll(string tagName)
