@@ -7,6 +7,10 @@ namespace ValvoNia {
     /// Interaction logic for AddCustomCompetitorWindow.xaml
     /// </summary>
     public partial class AddCustomCompetitorWindow : Window {
+        public AddCustomCompetitorWindow() {
+            this.InitializeComponent();
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             this.UrlTextBox.Focus();
         }
