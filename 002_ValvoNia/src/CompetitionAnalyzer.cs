@@ -72,7 +72,7 @@ namespace ValvoNia {
                         this.m_competitors.Add(competitor);
                     }
                     this.RaiseHarvestingCompleted();
-                }, this.m_cts.Token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+                }, this.m_cts.Token, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.LazyCancellation, TaskScheduler.FromCurrentSynchronizationContext());
                 this.m_fillListTask.ContinueWith(task => SsLogger.ErrorException("Fill list error", task.Exception, Source, true), TaskContinuationOptions.OnlyOnFaulted);
 
                 // This runs on the thread pool, so waiting on all analyses does not block the UI
@@ -95,19 +95,16 @@ namespace ValvoNia {
                         Task.WaitAll(tasks.ToArray());
                     } catch {
                         if (this.m_cts.IsCancellationRequested) {
-                            throw new OperationCanceledException();
+                            throw new OperationCanceledException(this.m_cts.Token);
                         } else {
                             throw;
                         }
                     }
-                }, this.m_cts.Token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Default);
+                }, this.m_cts.Token, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.LazyCancellation, TaskScheduler.Default);
                 this.m_analyzeTask.ContinueWith(task => SsLogger.ErrorException("Analyze error", task.Exception, Source, false), TaskContinuationOptions.OnlyOnFaulted);
 
-                // if harvest fails or cancelled
-                this.m_harvestTask.ContinueWith(task => this.RaiseCompleted(), CancellationToken.None, TaskContinuationOptions.NotOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
-                // if filling the list fails or cancelled
-                this.m_fillListTask.ContinueWith(task => this.RaiseCompleted(), CancellationToken.None, TaskContinuationOptions.NotOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
-                // completed operation
+                // Raised once, when the last stage has ended, whether it completed, failed or was
+                // cancelled. LazyCancellation keeps each stage from ending before the one it follows.
                 this.m_analyzeTask.ContinueWith(task => this.RaiseCompleted(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }

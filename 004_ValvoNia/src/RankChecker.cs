@@ -36,7 +36,7 @@ namespace ValvoNia
             m_cts.Dispose();
             m_cts = new CancellationTokenSource();
 
-            m_rankTask = Task.Factory.StartNew(() => RankKeywords());
+            m_rankTask = Task.Factory.StartNew(() => RankKeywords(), m_cts.Token);
             m_rankTask.ContinueWith(t => {
                 SsLogger.ErrorException("Unexpected exception occurred while ranking", t.Exception, Source, true);
             }, TaskContinuationOptions.OnlyOnFaulted);

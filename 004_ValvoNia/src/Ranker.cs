@@ -49,7 +49,7 @@ namespace ValvoNia
             set
             {
                 m_keyword = value;
-                RaisePropertyChanged("KeyWord");
+                RaisePropertyChanged("Keyword");
             }
         }
 

@@ -46,6 +46,11 @@ namespace ValvoNia.Tests
             Assert.Equal(1, other.Rank);
             Assert.Null(missing.Rank);
             Assert.Null(disabled.Rank);
+
+            string changed = null;
+            other.PropertyChanged += (sender, e) => changed = e.PropertyName;
+            other.Keyword = "wombats";
+            Assert.Equal("Keyword", changed);
         }
 
         [Fact]
@@ -94,6 +99,18 @@ namespace ValvoNia.Tests
             Assert.Null(again.PageRank);
             Assert.Null(again.DomainAge);
             Assert.Null(again.KeywordInHeader);
+
+            // Stopped at once: Completed comes once, when no stage is running any more.
+            int raised = 0;
+            bool busyAtCompletion = true;
+            analyzer.Completed += () => { Interlocked.Increment(ref raised); busyAtCompletion = analyzer.Busy; };
+            completed.Reset();
+            analyzer.Start("narwhal");
+            analyzer.Stop();
+            Assert.True(completed.Wait(Timeout));
+            Thread.Sleep(500);
+            Assert.Equal(1, raised);
+            Assert.False(busyAtCompletion);
         }
 
         [Fact]
