@@ -27,7 +27,8 @@ namespace ValvoNia.Common
             this.Children[0].Measure(availableSize);
             available = availableSize.Width;
             last = this.Children[0].DesiredSize;
-            available -= last.Width;
+            if (this.Children.Count > 2)
+                available -= last.Width;
 
             Size size;
 

@@ -32,7 +32,7 @@ namespace ValvoNia.Common
         private static void DoLog(string Message, Exception ex, string Source, LogLevel level, bool PromptToUser)
         {
             Logger logger = LogManager.GetLogger(Source);
-            logger.ErrorException(Message, ex);
+            logger.Log(level, ex, Message);
 
             if (PromptToUser)
             {

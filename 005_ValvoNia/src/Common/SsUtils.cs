@@ -276,7 +276,7 @@ namespace ValvoNia.Common
                 task.ContinueWith(FirstRunServerTaskFail,
                     TaskContinuationOptions.OnlyOnFaulted);
 
-                task.ContinueWith(t => File.Create(flagFilePath), TaskContinuationOptions.OnlyOnRanToCompletion);
+                task.ContinueWith(t => File.Create(flagFilePath).Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
 
             }
         }

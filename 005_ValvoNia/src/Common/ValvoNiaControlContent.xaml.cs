@@ -32,14 +32,16 @@ namespace ValvoNia.Common
             TextBlock tbl = new TextBlock();
             TextBlock tbd = new TextBlock();
             hl.Inlines.Add(ad.Header);
-            // An AffiliateUrl that is relative or malformed throws here and stops the loop over
-            // the remaining ads.
-            hl.NavigateUri = new System.Uri(ad.AffiliateUrl);
+            // An AffiliateUrl that is relative or malformed leaves the link without a target.
+            Uri affiliateUri;
+            Uri.TryCreate(ad.AffiliateUrl, UriKind.Absolute, out affiliateUri);
+            hl.NavigateUri = affiliateUri;
             hl.Click += new RoutedEventHandler((object sender, RoutedEventArgs e) =>
             {
                 Uri uri = (sender as Hyperlink).NavigateUri;
-                // Only http and https links are opened. Clicks on any other scheme are ignored.
-                if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
+                // Only http and https links are opened. Clicks on any other scheme, or on a link
+                // without a target, are ignored.
+                if (uri != null && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                 {
                     Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
                 }
