@@ -123,7 +123,7 @@ namespace ValvoNia
             text = simpleBrowser.Text.ToLower();
             totalWords = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length;
             totalKeyWords = this.countWords(text, this.Keyword.ToLower());
-            var keywordDensity = (int)(((double)totalKeyWords / (double)totalWords) * 100);
+            var keywordDensity = totalWords == 0 ? 0 : (int)(((double)totalKeyWords / (double)totalWords) * 100);
             this.KeywordDensityPercent = keywordDensity;
             if (keywordDensity >= 3 && keywordDensity <= 8)
             {
