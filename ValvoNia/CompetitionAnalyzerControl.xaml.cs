@@ -187,7 +187,7 @@ namespace ValvoNia
         {
             // The busy spinner is hidden while the adorner is shown, so the adorner only dims the
             // panel behind the modal dialog; both settings are put back once the dialog closes.
-            BusyControlVisiblity = Visibility.Hidden;
+            BusyControlVisibility = Visibility.Hidden;
             IsAdornerVisible = true;
             AddCustomCompetitorWindow wnd = new AddCustomCompetitorWindow();
             wnd.Owner = Window.GetWindow(this);
@@ -198,13 +198,13 @@ namespace ValvoNia
                 _si.AddCustomCompetitor(wnd.Url);
             }
             IsAdornerVisible = false;
-            BusyControlVisiblity = Visibility.Visible;
+            BusyControlVisibility = Visibility.Visible;
         }
         private void Customize_OnClick(object sender, RoutedEventArgs e)
         {
             var customizer =  new CustomizeColumns(_si.Criterias, _si.SearchLocation);
             customizer.Owner = Window.GetWindow(this);
-            BusyControlVisiblity = Visibility.Hidden;
+            BusyControlVisibility = Visibility.Hidden;
             IsAdornerVisible = true;
             if(customizer.ShowDialog() ?? false)
             {
@@ -217,7 +217,7 @@ namespace ValvoNia
             }
 
             IsAdornerVisible = false;
-            BusyControlVisiblity = Visibility.Visible;
+            BusyControlVisibility = Visibility.Visible;
             
         }
         protected override bool IsGuiEnabled

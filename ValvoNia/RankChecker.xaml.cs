@@ -198,7 +198,7 @@ namespace ValvoNia
             properties.Owner = Window.GetWindow(this);
             // Shows the adorner without the busy indicator, dimming the control while the modal
             // dialog is open.
-            BusyControlVisiblity = Visibility.Hidden;
+            BusyControlVisibility = Visibility.Hidden;
             IsAdornerVisible = true;
             bool? dialogResult = properties.ShowDialog();
             // The settings change only when OK set DialogResult to true. Closing the window keeps
@@ -209,7 +209,7 @@ namespace ValvoNia
                 _mRankChecker.SearchDepth = properties.SearchDepth;
             }
             IsAdornerVisible = false;
-            BusyControlVisiblity = Visibility.Visible;
+            BusyControlVisibility = Visibility.Visible;
         }
 
         private void Column_Url_OnCopyingCellClipboardContent(object sender, DataGridCellClipboardEventArgs e)

@@ -188,7 +188,7 @@ namespace ValvoNia.Common
                 }
             }
 
-            protected Visibility BusyControlVisiblity
+            protected Visibility BusyControlVisibility
             {
                 get
                 {
