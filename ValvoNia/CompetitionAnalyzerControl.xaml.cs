@@ -20,7 +20,7 @@ namespace ValvoNia
     public partial class CompetitionAnalyzerControl
     {
         private readonly string _settingsfilepath = Path.Combine(SsUtils.ApplicationFolder, "WebsitePerformance.settings");
-        CompetitionAnalyzer _si;
+        CompetitionAnalyzer _competitionAnalyzer;
         private ListCollectionView _competitorsView;
         public CompetitionAnalyzerControl()
         {
@@ -30,10 +30,11 @@ namespace ValvoNia
             ControlType = ValvoNiaControlType.ProLevel;
 
             Load();
-            // Load() must run before the view is built: it is the only place _si is assigned, so
-            // every line below depends on it being non-null. On a missing or unreadable settings
-            // file it falls back to a new CompetitionAnalyzer rather than leaving _si null.
-            _competitorsView = new ListCollectionView(_si.Competitors);
+            // Load() must run before the view is built: it is the only place _competitionAnalyzer
+            // is assigned, so every line below depends on it being non-null. On a missing or
+            // unreadable settings file it falls back to a new CompetitionAnalyzer rather than
+            // leaving _competitionAnalyzer null.
+            _competitorsView = new ListCollectionView(_competitionAnalyzer.Competitors);
             // Grouping and the first sort key both use UserDefined, so user-added competitors form
             // their own group and, sorting descending, appear ahead of the harvested ones. Inside
             // each group rows run by Rank, ascending.
@@ -41,16 +42,16 @@ namespace ValvoNia
             _competitorsView.SortDescriptions.Add(new SortDescription("UserDefined", ListSortDirection.Descending));
             _competitorsView.SortDescriptions.Add(new SortDescription("Rank", ListSortDirection.Ascending));
             CompetitorsGrid.ItemsSource = _competitorsView;
-            CompetitorsGrid_OnAutoGeneratingColumn();
-            _si.CompetitorChanged += ProcessCompetitorFinished;
-            _si.HarvestingCompleted += ProcessHarvestingCompleted;
-            _si.Completed += ProcessFinished;
+            RefreshCompetitorsGrid();
+            _competitionAnalyzer.CompetitorChanged += ProcessCompetitorChanged;
+            _competitionAnalyzer.HarvestingCompleted += ProcessHarvestingCompleted;
+            _competitionAnalyzer.Completed += ProcessFinished;
 
 
             // The header template selector is a shared resource that cannot reach the control's
             // data, so it is handed the same Competitors collection the grid is showing.
             var template = FindResource("GroupTemplateSelector") as GroupTemplateSelector;
-            if (template != null) template.Competitors = _si.Competitors;
+            if (template != null) template.Competitors = _competitionAnalyzer.Competitors;
         }
 
         public override void Start()
@@ -60,16 +61,16 @@ namespace ValvoNia
                 SsUtils.WarningBox("Please enter the keyword.");
                 return;
             }
-            _si.Start(KeywordBox.Text);
+            _competitionAnalyzer.Start(KeywordBox.Text);
             
-            Header = "Competitors for " + _si.Keyword;
+            Header = "Competitors for " + _competitionAnalyzer.Keyword;
             BusyDescription = " Processing list of competitors for " + KeywordBox.Text + " search keyword...";
             IsAdornerVisible = true;
             IsGuiEnabled = false;
         }
         public override void Stop()
         {
-            _si.Stop();
+            _competitionAnalyzer.Stop();
         }
 
         protected override void Save()
@@ -79,7 +80,7 @@ namespace ValvoNia
                 using (Stream fs = File.Create(_settingsfilepath))
                 {
                     var serializer = new XmlSerializer(typeof(CompetitionAnalyzer));
-                    serializer.Serialize(fs, _si);
+                    serializer.Serialize(fs, _competitionAnalyzer);
                 }
             }
             catch (Exception ex)
@@ -98,24 +99,24 @@ namespace ValvoNia
                 {
                     var deserializer = new XmlSerializer(typeof(CompetitionAnalyzer));
                     using (Stream fs = File.Open(_settingsfilepath, FileMode.Open))
-                        _si = deserializer.Deserialize(fs) as CompetitionAnalyzer;
+                        _competitionAnalyzer = deserializer.Deserialize(fs) as CompetitionAnalyzer;
                     // UpdateColumns runs only after a successful deserialize, so with default
                     // settings or after a load error every column keeps the visibility set in the
                     // XAML.
                     UpdateColumns();
                     // The saved keyword goes back into the box and the header only when it holds
                     // non-blank text, so an empty saved keyword leaves the default header alone.
-                    if (!string.IsNullOrWhiteSpace(_si.Keyword))
+                    if (!string.IsNullOrWhiteSpace(_competitionAnalyzer.Keyword))
                     {
-                        Header = "Competitors for " + _si.Keyword;
-                        KeywordBox.Text = _si.Keyword;
+                        Header = "Competitors for " + _competitionAnalyzer.Keyword;
+                        KeywordBox.Text = _competitionAnalyzer.Keyword;
                     }
 
 
                 }
                 else //set the defaults
                 {
-                    _si = new CompetitionAnalyzer();
+                    _competitionAnalyzer = new CompetitionAnalyzer();
 
 
                 }
@@ -123,7 +124,7 @@ namespace ValvoNia
             catch (Exception ex)
             {
                 SsLogger.ErrorException("Unexpected error while loading your settings", ex, "Competition Analyzer", false);
-                _si = new CompetitionAnalyzer();
+                _competitionAnalyzer = new CompetitionAnalyzer();
             }
         }
 
@@ -140,19 +141,19 @@ namespace ValvoNia
             IsGuiEnabled = true;
         }
 
-        private void ProcessCompetitorFinished(string url)
+        private void ProcessCompetitorChanged(string propertyName)
         {
             // CompetitorChanged may be raised off the UI thread, so the grid and text block
             // updates are marshalled to the dispatcher. Invoke blocks the raising thread until the
             // UI work has finished.
             Dispatcher.Invoke(new Action(() =>
                                           {
-                                              CompetitorsGrid_OnAutoGeneratingColumn();
+                                              RefreshCompetitorsGrid();
                                           }));
 
         }
 
-        void CompetitorsGrid_OnAutoGeneratingColumn()
+        void RefreshCompetitorsGrid()
         {
             // Narrowing the column and forcing a layout pass before going back to star width makes
             // the column re-measure against the current rows instead of keeping a width from
@@ -163,17 +164,17 @@ namespace ValvoNia
             // Only harvested competitors count towards the average, so custom entries do not move
             // it. If any harvested row still lacks BacklinksToPage, or there are no harvested
             // rows, the text shows N/A rather than a partial average.
-            var users = _si.Competitors.Where(x => !x.UserDefined);
-            if (users.Count() > 0)
+            var harvested = _competitionAnalyzer.Competitors.Where(x => !x.UserDefined);
+            if (harvested.Count() > 0)
             {
-                if (users.All(x => x.BacklinksToPage.HasValue))
+                if (harvested.All(x => x.BacklinksToPage.HasValue))
                 {
                     // The average is truncated to an int, not rounded: values 10, 11 and 11
                     // average 10.67 and show as 10. The "#,###" format puts in group separators
                     // (1234 becomes 1,234), but an average of 0 shows as an empty string.
-                    var medPagesBackLinks = (int)users.Average(x => x.BacklinksToPage);
+                    var averageBacklinksToPage = (int)harvested.Average(x => x.BacklinksToPage);
 
-                    BackLinksTextBlock.Text = medPagesBackLinks.ToString("#,###");
+                    BackLinksTextBlock.Text = averageBacklinksToPage.ToString("#,###");
                     return;
                 }
             }
@@ -195,21 +196,21 @@ namespace ValvoNia
             // ShowDialog returns null or false on cancel, and both are treated as "do nothing".
             if (wnd.ShowDialog() ?? false)
             {
-                _si.AddCustomCompetitor(wnd.Url);
+                _competitionAnalyzer.AddCustomCompetitor(wnd.Url);
             }
             IsAdornerVisible = false;
             BusyControlVisibility = Visibility.Visible;
         }
         private void Customize_OnClick(object sender, RoutedEventArgs e)
         {
-            var customizer =  new CustomizeColumns(_si.Criterias, _si.SearchLocation);
+            var customizer =  new CustomizeColumns(_competitionAnalyzer.Criterias, _competitionAnalyzer.SearchLocation);
             customizer.Owner = Window.GetWindow(this);
             BusyControlVisibility = Visibility.Hidden;
             IsAdornerVisible = true;
             if(customizer.ShowDialog() ?? false)
             {
-                _si.SearchLocation = customizer.Location;
-                _si.Criterias = customizer.Criterias;
+                _competitionAnalyzer.SearchLocation = customizer.Location;
+                _competitionAnalyzer.Criterias = customizer.Criterias;
                 UpdateColumns();
 
 
@@ -238,7 +239,7 @@ namespace ValvoNia
         private void UpdateColumns()
         {           
             
-            var criterias = _si.Criterias;
+            var criterias = _competitionAnalyzer.Criterias;
             // Each flag in Criterias is tested on its own, so any combination of columns can be
             // shown. The Competitor column has no flag and is always visible.
             if ((criterias & SearchCriterias.KeywordInTitle) == SearchCriterias.KeywordInTitle)
@@ -310,7 +311,7 @@ namespace ValvoNia
         {
             // The context menu only opens for a user-defined row, so only custom competitors can
             // be removed this way.
-            _si.Competitors.Remove(CompetitorsGrid.SelectedItem as Competitor);
+            _competitionAnalyzer.Competitors.Remove(CompetitorsGrid.SelectedItem as Competitor);
         }
 
         private void CompetitorsGrid_OnContextMenuOpening(object sender, ContextMenuEventArgs e)
