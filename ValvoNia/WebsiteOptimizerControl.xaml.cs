@@ -17,7 +17,7 @@ namespace ValvoNia
         CancellationTokenSource _cts = new CancellationTokenSource();
         string _filePath;
         Task _task;
-        WebsiteOptimizer _wo;
+        WebsiteOptimizer _websiteOptimizer;
 
         OptimizerItem _title;
         OptimizerItem _url;
@@ -73,10 +73,10 @@ namespace ValvoNia
             if (_task == null || _task.IsCompleted)
             {
                 ClearResults();
-                // _wo is replaced before the task starts, so Results() later reads this run's
-                // object, not the loaded one.
-                _wo = new WebsiteOptimizer(urlTextBox.Text, keywordTextBox.Text, _cts.Token);
-                _task = Task.Factory.StartNew(delegate { _wo.Analyze(); });
+                // _websiteOptimizer is replaced before the task starts, so Results() later reads
+                // this run's object, not the loaded one.
+                _websiteOptimizer = new WebsiteOptimizer(urlTextBox.Text, keywordTextBox.Text, _cts.Token);
+                _task = Task.Factory.StartNew(delegate { _websiteOptimizer.Analyze(); });
                 _task.ContinueWith(delegate(Task t)
                     {
                         // Reading t.Exception marks the fault as observed. On .NET 4.0 an
@@ -104,7 +104,7 @@ namespace ValvoNia
             using (var stream = File.Create(_filePath))
             {
                 var s = new System.Xml.Serialization.XmlSerializer(typeof (WebsiteOptimizer));
-                s.Serialize(stream, _wo);
+                s.Serialize(stream, _websiteOptimizer);
             }
         }
 
@@ -117,40 +117,40 @@ namespace ValvoNia
                     var s = new System.Xml.Serialization.XmlSerializer(typeof (WebsiteOptimizer));
                     using (var stream = File.Open(_filePath, FileMode.Open))
                     {
-                        _wo = s.Deserialize(stream) as WebsiteOptimizer;
+                        _websiteOptimizer = s.Deserialize(stream) as WebsiteOptimizer;
                     }
                 }
                 else
                 {
-                    _wo = new WebsiteOptimizer();
+                    _websiteOptimizer = new WebsiteOptimizer();
                 }
             }
             catch (Exception)
             {
-                _wo = new WebsiteOptimizer();
+                _websiteOptimizer = new WebsiteOptimizer();
             }
         }
 
         private void Results()
         {
-            if (!string.IsNullOrWhiteSpace(_wo.TargetUrl))
+            if (!string.IsNullOrWhiteSpace(_websiteOptimizer.TargetUrl))
             {
-                Header = StringResources.LookupString(848758208) + _wo.TargetUrl;
+                Header = StringResources.LookupString(848758208) + _websiteOptimizer.TargetUrl;
 
-                urlTextBox.Text = _wo.TargetUrl;
-                keywordTextBox.Text = _wo.Keyword;
-                _title.Checked = _wo.KeywordInTitle;
-                _title.Value = _wo.Title;
-                _url.Checked = _wo.KeywordInUrl;
-                _url.Value = _wo.TargetUrl;
-                _metaTag.Checked = _wo.KeywordInMetaTag;
-                _metaTag.Value = _wo.MetaDescription;
-                _h1Tag.Checked = _wo.KeywordInH1Tag;
-                _h1Tag.Value = _wo.H1Tag;
-                _altTag.Checked = _wo.KeywordInImageAltTag;
-                _altTag.Value = _wo.ImageAltTag;
-                _density.Checked = _wo.KeywordDensity;
-                _density.Value = _wo.KeywordDensityPercent + StringResources.LookupString(848758181);
+                urlTextBox.Text = _websiteOptimizer.TargetUrl;
+                keywordTextBox.Text = _websiteOptimizer.Keyword;
+                _title.Checked = _websiteOptimizer.KeywordInTitle;
+                _title.Value = _websiteOptimizer.Title;
+                _url.Checked = _websiteOptimizer.KeywordInUrl;
+                _url.Value = _websiteOptimizer.TargetUrl;
+                _metaTag.Checked = _websiteOptimizer.KeywordInMetaTag;
+                _metaTag.Value = _websiteOptimizer.MetaDescription;
+                _h1Tag.Checked = _websiteOptimizer.KeywordInH1Tag;
+                _h1Tag.Value = _websiteOptimizer.H1Tag;
+                _altTag.Checked = _websiteOptimizer.KeywordInImageAltTag;
+                _altTag.Value = _websiteOptimizer.ImageAltTag;
+                _density.Checked = _websiteOptimizer.KeywordDensity;
+                _density.Value = _websiteOptimizer.KeywordDensityPercent + StringResources.LookupString(848758181);
             }
         }
 
