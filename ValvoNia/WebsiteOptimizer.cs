@@ -26,12 +26,12 @@ namespace ValvoNia
                 simpleBrowser.Navigate(this.TargetUrl);
                 simpleBrowser.ThrowLastException();
 
-                this.AnaliseTitle(simpleBrowser);
-                this.AnaliseUrl();
-                this.AnaliseMetaTag(simpleBrowser);
-                this.AnaliseH1Tag(simpleBrowser);
-                this.AnaliseImageAltTag(simpleBrowser);
-                this.AnaliseKeywordDensity(simpleBrowser);
+                this.AnalyzeTitle(simpleBrowser);
+                this.AnalyzeUrl();
+                this.AnalyzeMetaTag(simpleBrowser);
+                this.AnalyzeH1Tag(simpleBrowser);
+                this.AnalyzeImageAltTag(simpleBrowser);
+                this.AnalyzeKeywordDensity(simpleBrowser);
 
             }
             catch (Exception ex)
@@ -40,7 +40,7 @@ namespace ValvoNia
             }
         }
 
-        private void AnaliseTitle(Browser simpleBrowser)
+        private void AnalyzeTitle(Browser simpleBrowser)
         {
             HtmlResult titleResult = simpleBrowser.FindAll("TITLE");
             if (titleResult.Exists)
@@ -54,12 +54,12 @@ namespace ValvoNia
             }
         }
 
-        private void AnaliseUrl()
+        private void AnalyzeUrl()
         {
             this.KeywordInUrl = IsKeywordInResult(this.TargetUrl);
         }
 
-        private void AnaliseMetaTag(Browser simpleBrowser)
+        private void AnalyzeMetaTag(Browser simpleBrowser)
         {
             var metaResultList = simpleBrowser.Find("META", FindBy.Name, "description");
             foreach (var result in metaResultList)
@@ -75,10 +75,10 @@ namespace ValvoNia
             this.KeywordInMetaTag = false;
         }
 
-        private void AnaliseImageAltTag(Browser simpleBrowser)
+        private void AnalyzeImageAltTag(Browser simpleBrowser)
         {
             HtmlResult imgResult = simpleBrowser.FindAll("img");
-            var imgResultList = imgResult.Where(r => r.GetAttribute("alt") != null).Select(r => r.GetAttribute("alt")); ;
+            var imgResultList = imgResult.Where(r => r.GetAttribute("alt") != null).Select(r => r.GetAttribute("alt"));
             if (imgResultList.Count() > 0)
             {
                 this.ImageAltTag = imgResultList.FirstOrDefault();
@@ -95,7 +95,7 @@ namespace ValvoNia
             this.KeywordInImageAltTag = false;
         }
 
-        private void AnaliseH1Tag(Browser simpleBrowser)
+        private void AnalyzeH1Tag(Browser simpleBrowser)
         {
             HtmlResult h1Result = simpleBrowser.FindAll("H1");
             if (h1Result.TotalElementsFound > 0)
@@ -116,14 +116,12 @@ namespace ValvoNia
             this.KeywordInH1Tag = false;
         }
 
-        private void AnaliseKeywordDensity(Browser simpleBrowser)
+        private void AnalyzeKeywordDensity(Browser simpleBrowser)
         {
-            var text = string.Empty;
-            int totalWords, totalKeyWords;
-            text = simpleBrowser.Text.ToLower();
-            totalWords = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length;
-            totalKeyWords = this.countWords(text, this.Keyword.ToLower());
-            var keywordDensity = totalWords == 0 ? 0 : (int)(((double)totalKeyWords / (double)totalWords) * 100);
+            var text = simpleBrowser.Text.ToLower();
+            int totalWords = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            int totalKeyWords = this.CountWords(text, this.Keyword.ToLower());
+            var keywordDensity = totalWords == 0 ? 0 : (int)((double)totalKeyWords / totalWords * 100);
             this.KeywordDensityPercent = keywordDensity;
             if (keywordDensity >= 3 && keywordDensity <= 8)
             {
@@ -135,23 +133,21 @@ namespace ValvoNia
             }
         }
 
-        private int countWords(string fullText, string word)
+        private int CountWords(string fullText, string word)
         {
             if (string.IsNullOrEmpty(word))
             {
                 return 0;
             }
-            var text = string.Copy(fullText);
+            var text = fullText;
             int index;
-            int totalYouWords = 0;
-            int charIndex = 0;
+            int count = 0;
             while ((index = text.IndexOf(word)) >= 0)
             {
                 text = text.Substring(index + word.Length);
-                charIndex += index;
-                totalYouWords++;
+                count++;
             }
-            return totalYouWords;
+            return count;
         }
 
         private bool IsKeywordInResult(string result)
