@@ -20,13 +20,13 @@ namespace ValvoNia
         /// <summary>
         /// Cache file for the serialized RankChecker. It is rewritten in full on each Save.
         /// </summary>
-        readonly string _mSaveStateFilename;
-        RankChecker _mRankChecker;
+        readonly string _saveStateFilename;
+        RankChecker _rankChecker;
         /// <summary>
         /// Holds the select-all MultiBinding in use, so the next add or remove can copy its child
         /// bindings.
         /// </summary>
-        MultiBinding _mLastMultiBinding = new MultiBinding();
+        MultiBinding _lastMultiBinding = new MultiBinding();
 
         public RankCheckerControl()
         {
@@ -35,20 +35,20 @@ namespace ValvoNia
             Header = "RankChecker";
             Help = "http://www.valvonia.com/products-rank-checker-help";
             // Cache results
-            _mSaveStateFilename = Path.Combine(SsUtils.ApplicationFolder, "rankchecker.cache");
-            // Must run before anything below touches _mRankChecker. Any failure leaves an empty
+            _saveStateFilename = Path.Combine(SsUtils.ApplicationFolder, "rankchecker.cache");
+            // Must run before anything below touches _rankChecker. Any failure leaves an empty
             // RankChecker rather than null.
             Load();
-            RankGrid.ItemsSource = _mRankChecker.RankersList;
+            RankGrid.ItemsSource = _rankChecker.RankersList;
             // Stays disabled for an empty list. The first Ranker_New call enables it.
             SelectAllCheckBox.IsEnabled = false;
-            foreach (Ranker ranker in _mRankChecker.RankersList)
+            foreach (Ranker ranker in _rankChecker.RankersList)
                 Ranker_New(ranker);
-            _mRankChecker.Completed += delegate
+            _rankChecker.Completed += delegate
             {
                 IsAdornerVisible = false;
             };
-            _mRankChecker.KeywordChanged += delegate(string s)
+            _rankChecker.KeywordChanged += delegate(string s)
             {
                 // Marshals to the UI thread, so the event can be raised from any thread.
                 Dispatcher.Invoke(new Action(() => BusyDescription = string.Concat("Checking: ", s, "...")));
@@ -58,28 +58,28 @@ namespace ValvoNia
         public override void Start()
         {
             // An empty list shows a warning and never starts a check.
-            if (_mRankChecker.RankersList.Count == 0)
+            if (_rankChecker.RankersList.Count == 0)
             {
                 SsUtils.WarningBox("You have not added any urls to the list.");
                 return;
             }
-            _mRankChecker.Start();
+            _rankChecker.Start();
             BusyDescription = "Checking ranks, please wait...";
             IsAdornerVisible = true;
         }
 
         public override void Stop()
         {
-            _mRankChecker.Stop();
+            _rankChecker.Stop();
         }
 
         protected override void Save()
         {
             // File.Create truncates the existing cache before writing.
-            using (var writer = File.Create(_mSaveStateFilename))
+            using (var writer = File.Create(_saveStateFilename))
             {
                 var serializer = new XmlSerializer(typeof(RankChecker));
-                serializer.Serialize(writer, _mRankChecker);
+                serializer.Serialize(writer, _rankChecker);
             }
         }
 
@@ -87,18 +87,18 @@ namespace ValvoNia
         {
             try
             {
-                if (File.Exists(_mSaveStateFilename))
+                if (File.Exists(_saveStateFilename))
                 {
                     var serializer = new XmlSerializer(typeof(RankChecker));
-                    using (var file = File.Open(_mSaveStateFilename, FileMode.Open))
-                        _mRankChecker = serializer.Deserialize(file) as RankChecker;
+                    using (var file = File.Open(_saveStateFilename, FileMode.Open))
+                        _rankChecker = serializer.Deserialize(file) as RankChecker;
                 }
                 else
-                    _mRankChecker = new RankChecker();
+                    _rankChecker = new RankChecker();
             }
             catch
             {
-                _mRankChecker = new RankChecker();
+                _rankChecker = new RankChecker();
             }
         }
 
@@ -111,7 +111,7 @@ namespace ValvoNia
             // A MultiBinding in use cannot be changed. A new one is built from the previous child
             // bindings plus this ranker's Enabled.
             var multiBinding = new MultiBinding { Converter = new CheckAllConverter() };
-            foreach (Binding binding in _mLastMultiBinding.Bindings)
+            foreach (Binding binding in _lastMultiBinding.Bindings)
                 multiBinding.Bindings.Add(binding);
             multiBinding.Bindings.Add(new Binding("Enabled") { Source = ranker });
             // Remove binding otherwise we get exception
@@ -119,7 +119,7 @@ namespace ValvoNia
                 BindingOperations.ClearBinding(SelectAllCheckBox, ToggleButton.IsCheckedProperty);
             SelectAllCheckBox.SetBinding(ToggleButton.IsCheckedProperty, multiBinding);
             SelectAllCheckBox.IsEnabled = true;
-            _mLastMultiBinding = multiBinding;
+            _lastMultiBinding = multiBinding;
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace ValvoNia
             // Rebuilt for the same reason as in Ranker_New, leaving out the removed ranker's
             // binding.
             var multiBinding = new MultiBinding { Converter = new CheckAllConverter() };
-            foreach (Binding binding in _mLastMultiBinding.Bindings)
+            foreach (Binding binding in _lastMultiBinding.Bindings)
                 multiBinding.Bindings.Add(binding);
             var existing = multiBinding.Bindings.FirstOrDefault(b => ((Binding)b).Source == ranker);
             if (existing != null)
@@ -143,7 +143,7 @@ namespace ValvoNia
             // Otherwise disable the SelectAllCheckBox
             else
                 SelectAllCheckBox.IsEnabled = false;
-            _mLastMultiBinding = multiBinding;
+            _lastMultiBinding = multiBinding;
         }
 
         public override void ExportToCsv()
@@ -170,7 +170,7 @@ namespace ValvoNia
             ExportToCsv();
         }
 
-        private void EnterClip_OnClick(object sender, RoutedEventArgs e)
+        private void ButtonAdd_OnClick(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrWhiteSpace(KeywordTextBox.Text))
             {
@@ -185,16 +185,16 @@ namespace ValvoNia
             var newRanker = new Ranker { Url = SsUtils.GetValidUrl(UrlTextBox.Text), Keyword = KeywordTextBox.Text };
             // A pair already in the list is ignored without a warning. The comparison is
             // case-sensitive and uses the normalized URL.
-            if (_mRankChecker.RankersList.FirstOrDefault(r => r.Keyword == newRanker.Keyword && r.Url == newRanker.Url) == null)
+            if (_rankChecker.RankersList.FirstOrDefault(r => r.Keyword == newRanker.Keyword && r.Url == newRanker.Url) == null)
             {
-                _mRankChecker.RankersList.Add(newRanker);
+                _rankChecker.RankersList.Add(newRanker);
                 Ranker_New(newRanker);
             }
         }
 
         private void Hyperlink_Properties_OnClick(object sender, RoutedEventArgs e)
         {
-            var properties = new RankCheckerPropertiesWindow(_mRankChecker.SearchDepth, _mRankChecker.SearchLocation);
+            var properties = new RankCheckerPropertiesWindow(_rankChecker.SearchDepth, _rankChecker.SearchLocation);
             properties.Owner = Window.GetWindow(this);
             // Shows the adorner without the busy indicator, dimming the control while the modal
             // dialog is open.
@@ -203,10 +203,10 @@ namespace ValvoNia
             bool? dialogResult = properties.ShowDialog();
             // The settings change only when OK set DialogResult to true. Closing the window keeps
             // the old values.
-            if (dialogResult == true && dialogResult != null)
+            if (dialogResult == true)
             {
-                _mRankChecker.SearchLocation = properties.Location;
-                _mRankChecker.SearchDepth = properties.SearchDepth;
+                _rankChecker.SearchLocation = properties.Location;
+                _rankChecker.SearchDepth = properties.SearchDepth;
             }
             IsAdornerVisible = false;
             BusyControlVisibility = Visibility.Visible;
@@ -227,7 +227,7 @@ namespace ValvoNia
             while (RankGrid.SelectedItems.Count > 0)
             {
                 Ranker_Removed(RankGrid.SelectedItem as Ranker);
-                _mRankChecker.RankersList.Remove(RankGrid.SelectedItem as Ranker);
+                _rankChecker.RankersList.Remove(RankGrid.SelectedItem as Ranker);
             }
         }
     }
