@@ -12,7 +12,7 @@ namespace ValvoNia
 	public partial class BacklinkAnalyzerControl
 	{
 		private BacklinkAnalyzer _backlinkAnalyzer;
-		private readonly string m_folder = Path.Combine(SsUtils.ApplicationFolder, "BacklinkAnalyzer.xml");
+		private readonly string _filePath = Path.Combine(SsUtils.ApplicationFolder, "BacklinkAnalyzer.xml");
 
 		public BacklinkAnalyzerControl()
 		{
@@ -52,7 +52,7 @@ namespace ValvoNia
 		{
 			try
 			{
-				using (FileStream file = File.Create(m_folder))
+				using (FileStream file = File.Create(_filePath))
 				{
 					XmlSerializer serializer = new XmlSerializer(typeof(BacklinkAnalyzer));
 					serializer.Serialize(file, _backlinkAnalyzer);
@@ -68,10 +68,10 @@ namespace ValvoNia
 		{
 			try
 			{
-				if (File.Exists(m_folder))
+				if (File.Exists(_filePath))
 				{
 					XmlSerializer serializer = new XmlSerializer(typeof(BacklinkAnalyzer));
-					using (FileStream file = File.Open(m_folder, FileMode.Open))
+					using (FileStream file = File.Open(_filePath, FileMode.Open))
 						_backlinkAnalyzer = serializer.Deserialize(file) as BacklinkAnalyzer;
 					// Deserialization uses "as", so a null result here is caught below and
 					// replaced with a fresh analyzer.
@@ -141,9 +141,9 @@ namespace ValvoNia
 			// Shrinking the Url column and forcing a layout pass makes the grid re-measure the
 			// other columns against the current rows; resetting to star width then lets Url take
 			// whatever space remains.
-			urlColumn1.Width = 20d;
+			urlColumn.Width = 20d;
 			backlinkDataGrid.UpdateLayout();
-			urlColumn1.Width = new DataGridLength(1.0, DataGridLengthUnitType.Star);
+			urlColumn.Width = new DataGridLength(1.0, DataGridLengthUnitType.Star);
 		}
 
 		public override void ExportToCsv()

@@ -19,7 +19,7 @@ namespace ValvoNia
     /// </summary>
     public partial class CompetitionAnalyzerControl
     {
-        private readonly string _settingsfilepath = Path.Combine(SsUtils.ApplicationFolder, "WebsitePerformance.settings");
+        private readonly string _settingsFilePath = Path.Combine(SsUtils.ApplicationFolder, "WebsitePerformance.settings");
         CompetitionAnalyzer _competitionAnalyzer;
         private ListCollectionView _competitorsView;
         public CompetitionAnalyzerControl()
@@ -77,7 +77,7 @@ namespace ValvoNia
         {
             try
             {
-                using (Stream fs = File.Create(_settingsfilepath))
+                using (Stream fs = File.Create(_settingsFilePath))
                 {
                     var serializer = new XmlSerializer(typeof(CompetitionAnalyzer));
                     serializer.Serialize(fs, _competitionAnalyzer);
@@ -95,10 +95,10 @@ namespace ValvoNia
 
             try
             {
-                if (File.Exists(_settingsfilepath))
+                if (File.Exists(_settingsFilePath))
                 {
                     var deserializer = new XmlSerializer(typeof(CompetitionAnalyzer));
-                    using (Stream fs = File.Open(_settingsfilepath, FileMode.Open))
+                    using (Stream fs = File.Open(_settingsFilePath, FileMode.Open))
                         _competitionAnalyzer = deserializer.Deserialize(fs) as CompetitionAnalyzer;
                     // UpdateColumns runs only after a successful deserialize, so with default
                     // settings or after a load error every column keeps the visibility set in the
