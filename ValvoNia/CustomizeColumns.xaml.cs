@@ -26,7 +26,7 @@ namespace ValvoNia
 			Location = location;
 		}
 
-		private void OnRadCancelClick(object sender, RoutedEventArgs e)
+		private void OnCloseClick(object sender, RoutedEventArgs e)
 		{
 			// Setting DialogResult closes the dialog, so ShowDialog returns true.
 			this.DialogResult = true;
@@ -100,17 +100,15 @@ namespace ValvoNia
 			set
 			{
 				// Bits outside the nine defined flags are ignored. All checks every box.
-				SearchCriterias c = value;
-
-				cbUseKeywordInTitle.IsChecked = (c & SearchCriterias.KeywordInTitle) == SearchCriterias.KeywordInTitle;
-				cbUseKeywordInUrl.IsChecked = (c & SearchCriterias.KeywordInUrl) == SearchCriterias.KeywordInUrl;
-				cbUseKeywordInDescription.IsChecked = (c& SearchCriterias.KeywordInDesc) == SearchCriterias.KeywordInDesc;
-				cbUseKeywordInHeading.IsChecked = (c & SearchCriterias.KeywordInHeader) == SearchCriterias.KeywordInHeader;
-				cbUsePageRank.IsChecked = (c & SearchCriterias.PageRank) == SearchCriterias.PageRank;
-				cbUseIndexCount.IsChecked = (c & SearchCriterias.IndexCount) == SearchCriterias.IndexCount;
-				cbUseBacklinksToPage.IsChecked = (c & SearchCriterias.BacklinksToPage) == SearchCriterias.BacklinksToPage;
-				cbUseBacklinksToDomain.IsChecked = (c & SearchCriterias.BacklinksToDomain) == SearchCriterias.BacklinksToDomain;
-				cbUseDomainAge.IsChecked = (c & SearchCriterias.DomainAge) == SearchCriterias.DomainAge;
+				cbUseKeywordInTitle.IsChecked = (value & SearchCriterias.KeywordInTitle) == SearchCriterias.KeywordInTitle;
+				cbUseKeywordInUrl.IsChecked = (value & SearchCriterias.KeywordInUrl) == SearchCriterias.KeywordInUrl;
+				cbUseKeywordInDescription.IsChecked = (value & SearchCriterias.KeywordInDesc) == SearchCriterias.KeywordInDesc;
+				cbUseKeywordInHeading.IsChecked = (value & SearchCriterias.KeywordInHeader) == SearchCriterias.KeywordInHeader;
+				cbUsePageRank.IsChecked = (value & SearchCriterias.PageRank) == SearchCriterias.PageRank;
+				cbUseIndexCount.IsChecked = (value & SearchCriterias.IndexCount) == SearchCriterias.IndexCount;
+				cbUseBacklinksToPage.IsChecked = (value & SearchCriterias.BacklinksToPage) == SearchCriterias.BacklinksToPage;
+				cbUseBacklinksToDomain.IsChecked = (value & SearchCriterias.BacklinksToDomain) == SearchCriterias.BacklinksToDomain;
+				cbUseDomainAge.IsChecked = (value & SearchCriterias.DomainAge) == SearchCriterias.DomainAge;
 			}
 		}
 	}
