@@ -85,9 +85,9 @@ namespace ValvoNia {
                             this.m_cts.Token.ThrowIfCancellationRequested();
                             // The competitor is passed as task state so the fault log below can
                             // name its Url.
-                            var ct = Task.Factory.StartNew(comp => (comp as Competitor).Analyze(keyword, this.Criterias, this.m_cts.Token), competitor, this.m_cts.Token);
-                            ct.ContinueWith(tskx => SsLogger.ErrorException("Analyzing url " + (tskx.AsyncState as Competitor).Url, tskx.Exception, Source, false), TaskContinuationOptions.OnlyOnFaulted);
-                            tasks.Add(ct);
+                            var analysis = Task.Factory.StartNew(comp => (comp as Competitor).Analyze(keyword, this.Criterias, this.m_cts.Token), competitor, this.m_cts.Token);
+                            analysis.ContinueWith(failed => SsLogger.ErrorException("Analyzing url " + (failed.AsyncState as Competitor).Url, failed.Exception, Source, false), TaskContinuationOptions.OnlyOnFaulted);
+                            tasks.Add(analysis);
                         }
                         // WaitAll throws an AggregateException if any analysis faulted or was
                         // cancelled. After Stop it is replaced by an OperationCanceledException;
