@@ -14,7 +14,7 @@ namespace ValvoNia.Common
             int? val = (int?)value;
             if (val == null)
                 return string.Empty;
-            if (val >= 0 && val != null)
+            if (val >= 0)
             {
                 // Non-negative values get digit grouping, e.g. 1234567 shows as 1,234,567.
                 return val.Value.ToString("#,##0");

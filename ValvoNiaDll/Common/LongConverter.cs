@@ -15,7 +15,7 @@ namespace ValvoNia.Common
             long? val = (long?)value;
             if (val == null)
                 return string.Empty;
-            if (val >= 0 && val != null)
+            if (val >= 0)
             {
                 // Non-negative values get digit grouping, e.g. 5000000000 shows as 5,000,000,000.
                 return val.Value.ToString("#,##0");

@@ -20,13 +20,11 @@ namespace ValvoNia.Common
 
         protected override Size MeasureOverride(Size availableSize)
         {
-            var last = new Size();
             double width = 0;
-            double available = 0;
             _height = 0;
             this.Children[0].Measure(availableSize);
-            available = availableSize.Width;
-            last = this.Children[0].DesiredSize;
+            double available = availableSize.Width;
+            Size last = this.Children[0].DesiredSize;
             if (this.Children.Count > 2)
                 available -= last.Width;
 
@@ -35,7 +33,7 @@ namespace ValvoNia.Common
             foreach (UIElement child in ChildrenWithoutPadding)
             {
                 child.Measure(availableSize);
-                size = ChildMargin(child);
+                size = SizeWithoutMargin(child);
 
                 _height = Math.Max(_height, size.Height);
                 width += size.Width;
@@ -77,7 +75,7 @@ namespace ValvoNia.Common
             foreach (UIElement child in this.Children)
             {
                 Size desired = child.DesiredSize;
-                size = ChildMargin(child);
+                size = SizeWithoutMargin(child);
                 Thickness margin = (Thickness)child.GetValue(FrameworkElement.MarginProperty);
                 double width = size.Width;
 
@@ -96,14 +94,14 @@ namespace ValvoNia.Common
             return arrangeSize;
         }
 
-        private Size ChildMargin(UIElement element)
+        private Size SizeWithoutMargin(UIElement element)
         {
             Size size = element.DesiredSize;
             Thickness thickness = (Thickness)element.GetValue(FrameworkElement.MarginProperty);
-            Size size2 = new Size();
-            size2.Height = Math.Max(0.0, size.Height - (thickness.Top + thickness.Bottom));
-            size2.Width = Math.Max(0.0, size.Width - (thickness.Left + thickness.Right));
-            return size2;
+            Size withoutMargin = new Size();
+            withoutMargin.Height = Math.Max(0.0, size.Height - (thickness.Top + thickness.Bottom));
+            withoutMargin.Width = Math.Max(0.0, size.Width - (thickness.Left + thickness.Right));
+            return withoutMargin;
         }
 
         protected IEnumerable<UIElement> ChildrenWithoutPadding
